@@ -1,0 +1,30 @@
+using FluentValidation;
+using System.Text.RegularExpressions;
+
+namespace Plugin.MtsPremium.App.Validators
+{
+    public class BonusLinkValidator : AbstractValidator<string>
+    {
+
+        public BonusLinkValidator()
+        {
+            RuleFor(item => item)
+                .Must(item => BeAValidHost(item))
+                .Must(item => BeAValidGuid(item))
+                .NotEmpty()
+                .NotNull();
+        }
+
+        public new FluentValidation.Results.ValidationResult Validate(string context)
+        {
+            context = context ?? string.Empty;
+            context = context.Replace("\n", "");
+
+            return base.Validate(context);
+        }
+
+        private bool BeAValidHost(string link) => link.ToLower().Contains("premium.mts.ru".ToLower());
+        private bool BeAValidGuid(string link) => Regex.IsMatch(link.ToLower(), @"([a-z0-9]{8}-([a-z0-9]{4}-){3}[a-z0-9]{12})");
+
+    }
+}

@@ -1,0 +1,81 @@
+using Resto.Front.Api;
+using Resto.Front.Api.Data.Organization;
+using Resto.Front.Api.Data.Orders;
+using Resto.Front.Api.Data.Payments;
+using Resto.Front.Api.Data.Security;
+using Resto.Front.Api.Exceptions;
+using Resto.Front.Api.UI;
+using Serilog;
+using System;
+
+namespace Plugin.MtsPremium.App.Processors
+{
+    internal class MtsPremiumDiscountPaymentProcessor : MarshalByRefObject, IPaymentProcessor
+    {
+        public string PaymentSystemKey => "mts_premium_discount";
+
+        public string PaymentSystemName => "mts premium discount";
+
+        public override object InitializeLifetimeService() => null;
+
+        public static IDisposable Register()
+        {
+            IDisposable disposable = null;
+            try
+            {
+                disposable = PluginContext.Operations.RegisterPaymentSystem(new MtsPremiumDiscountPaymentProcessor(), false);
+                Log.Information("{ProcessorName} was registered.", nameof(MtsPremiumDiscountPaymentProcessor));
+            }
+            catch (LicenseRestrictionException er)
+            {
+                Log.Error(er, "{ProcessorName} was not registered.", nameof(MtsPremiumDiscountPaymentProcessor));
+            }
+            catch (Exception er)
+            {
+                Log.Error(er, er.Message);
+            }
+
+            return disposable;
+        }
+
+        public void CollectData(Guid orderId, Guid paymentTypeId, IUser cashier, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
+        {
+        }
+
+        public void OnPaymentAdded(IOrder order, IPaymentItem paymentItem, IUser cashier, IOperationService operationService, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
+        {
+        }
+
+        public bool OnPreliminaryPaymentEditing(IOrder order, IPaymentItem paymentItem, IUser cashier, IOperationService operationService, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
+        {
+            return false;
+        }
+
+        public void EmergencyCancelPayment(decimal sum, Guid? orderId, Guid paymentTypeId, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
+        {
+        }
+
+        public void EmergencyCancelPaymentSilently(decimal sum, Guid? orderId, Guid paymentTypeId, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IPaymentDataContext context)
+        {
+        }
+
+        public void ReturnPayment(decimal sum, Guid? orderId, Guid paymentTypeId, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
+        {
+        }
+
+        public bool CanPaySilently(decimal sum, Guid? orderId, Guid paymentTypeId, IPaymentDataContext context) => true;
+
+        public void Pay(decimal sum, IOrder order, IPaymentItem paymentItem, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IOperationService operationService, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
+        {
+        }
+
+        public void ReturnPaymentWithoutOrder(decimal sum, Guid? orderId, Guid paymentTypeId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IViewManager viewManager)
+        {
+        }
+
+        public void PaySilently(decimal sum, IOrder order, IPaymentItem paymentItem, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IReceiptPrinter printer, IPaymentDataContext context)
+        {
+        }
+
+    }
+}

@@ -1,0 +1,34 @@
+using System.Reactive.Disposables;
+using System.Windows;
+using Plugin.ObneDex.App.Models;
+using Plugin.ObneDex.App.Wpf.ViewModel;
+using ReactiveUI;
+
+namespace Plugin.ObneDex.App.Wpf.View
+{
+    public partial class PopUpPrivilegeAvailableView : Window, IViewFor<PopUpPrivilegeAvailableViewModel>
+    {
+        public PopUpPrivilegeAvailableViewModel ViewModel { get; set; }
+        object IViewFor.ViewModel { get => ViewModel; set => ViewModel = (PopUpPrivilegeAvailableViewModel) value; }
+
+        public PopUpPrivilegeAvailableView(ObneDexNotification notification)
+        {
+            InitializeComponent();
+
+            ViewModel = new PopUpPrivilegeAvailableViewModel(notification);
+
+            this.WhenActivated(d =>
+            {
+                this.WhenAnyValue(vm => vm.ViewModel)
+                    .BindTo(this, v => v.DataContext)
+                    .DisposeWith(d);
+
+                this.Bind(ViewModel, vm => vm.Message, v => v.Message.Text)
+                    .DisposeWith(d);
+
+                this.Bind(ViewModel, vm => vm.Background, v => v.border.Background)
+                    .DisposeWith(d);
+            });
+        }
+    }
+}
