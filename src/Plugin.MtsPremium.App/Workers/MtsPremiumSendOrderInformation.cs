@@ -17,6 +17,7 @@ using Newtonsoft.Json;
 using Ninject;
 using Plugin.MtsPremium.App.Extensions;
 using Plugin.MtsPremium.App.Helpers;
+using Plugin.MtsPremium.App.Interfaces;
 using Plugin.MtsPremium.App.Models;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;

@@ -1,12 +1,12 @@
 using System.Reactive.Disposables;
 using System.Windows;
 using System.Windows.Controls;
-using Plugin.ObneDex.App.Wpf.ViewModel;
+using Plugin.MtsPremium.App.Wpf.ViewModel;
 using ReactiveUI;
 using Resto.Front.Api;
 using Resto.Front.Api.Data.Orders;
 
-namespace Plugin.ObneDex.App.Wpf.View
+namespace Plugin.MtsPremium.App.Wpf.View
 {
     public partial class ManualConfirmationPrivilegeView : Window, IViewFor<ManualConfirmationPrivilegeViewModel>
     {

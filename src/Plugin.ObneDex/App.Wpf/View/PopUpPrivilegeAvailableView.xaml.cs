@@ -1,17 +1,17 @@
 using System.Reactive.Disposables;
 using System.Windows;
-using Plugin.ObneDex.App.Models;
-using Plugin.ObneDex.App.Wpf.ViewModel;
+using Plugin.MtsPremium.App.Models;
+using Plugin.MtsPremium.App.Wpf.ViewModel;
 using ReactiveUI;
 
-namespace Plugin.ObneDex.App.Wpf.View
+namespace Plugin.MtsPremium.App.Wpf.View
 {
     public partial class PopUpPrivilegeAvailableView : Window, IViewFor<PopUpPrivilegeAvailableViewModel>
     {
         public PopUpPrivilegeAvailableViewModel ViewModel { get; set; }
         object IViewFor.ViewModel { get => ViewModel; set => ViewModel = (PopUpPrivilegeAvailableViewModel) value; }
 
-        public PopUpPrivilegeAvailableView(ObneDexNotification notification)
+        public PopUpPrivilegeAvailableView(MtsPremiumNotification notification)
         {
             InitializeComponent();
 

@@ -7,6 +7,7 @@ using Resto.Front.Api.Exceptions;
 using Resto.Front.Api.UI;
 using Serilog;
 using System;
+using System.Reactive.Disposables;
 
 namespace Plugin.MtsPremium.App.Processors
 {
@@ -20,7 +21,7 @@ namespace Plugin.MtsPremium.App.Processors
 
         public static IDisposable Register()
         {
-            IDisposable disposable = null;
+            IDisposable disposable = Disposable.Empty;
             try
             {
                 disposable = PluginContext.Operations.RegisterPaymentSystem(new MtsPremiumDiscountPaymentProcessor(), false);

@@ -1,0 +1,8 @@
+namespace Clients.MtsPremium.Enum
+{
+    public enum PreferenceType
+    {
+        Discount,
+        Gift
+    }
+}

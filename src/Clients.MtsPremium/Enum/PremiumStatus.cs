@@ -1,0 +1,8 @@
+namespace Clients.MtsPremium.Enum
+{
+    public enum PremiumStatus
+    {
+        NotPremium,
+        Premium
+    }
+}

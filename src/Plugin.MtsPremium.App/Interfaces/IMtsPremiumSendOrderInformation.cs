@@ -1,0 +1,16 @@
+using System;
+
+namespace Plugin.MtsPremium.App.Interfaces
+{
+    /// <summary>
+    /// Очередь заказов с привилегией МТС Pass на отправку в МТС Pass
+    /// </summary>
+    public interface IMtsPremiumSendOrderInformation : IDisposable
+    {
+        void AddToQueue(Guid mainOrderId, Guid[] childOrders = null, Guid? premiumStatus = null);
+
+        void Start();
+
+        void Stop();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Plugin.MtsPremium.App.Models
+{
+    public enum PerfomanceType
+    {
+        Discount,
+        Gift,
+        DiscountPosition
+    }
+}
