@@ -1,6 +1,8 @@
 using Clients.MtsPremium.Clients;
 using Clients.MtsPremium.Interfaces;
 using LazyCache;
+using LazyCache.Providers;
+using Microsoft.Extensions.Caching.Memory;
 using Ninject;
 using Ninject.Modules;
 using Plugin.MtsPremium.App.Interfaces;
@@ -19,7 +21,7 @@ namespace Plugin.MtsPremium.App.DependencyInjection.Modules
             Bind<INotificationService>().ToMethod(_ => Resto.Front.Api.PluginContext.Notifications);
             Bind<IPluginIntegrationService>().ToMethod(_ => Resto.Front.Api.PluginContext.Integration);
             Bind<ICredentials>().ToMethod(_ => Resto.Front.Api.PluginContext.Operations.GetCredentials());
-            Bind<IAppCache>().ToMethod(_ => new CachingService()).InSingletonScope();
+            Bind<IAppCache>().ToMethod(_ => new CachingService(new MemoryCacheProvider(new MemoryCache(new MemoryCacheOptions())))).InSingletonScope();
 
             // Клиент МТС Pass на текущих настройках: после их смены службы запрашивают его снова
             Bind<IPremiumClient>().ToMethod(ctx =>
