@@ -10,15 +10,17 @@ namespace Plugin.MtsPremium.Tests
     public class ConfigurationTests
     {
         [Fact]
-        public void GetAddressGivesAddressOfKnownLocationOnly()
+        public void GetAddressGivesAddressOfKnownLocationOnlyAndKeepsItInCache()
         {
-            using (new PluginHost())
+            using (var host = new PluginHost())
             {
                 var model = new ConfigurationModel();
 
                 Assert.Equal("Москва, ул. Тверская, 1", model.GetAddress("demo-token", "1001"));
                 Assert.Equal(string.Empty, model.GetAddress("demo-token", "9999"));
                 Assert.Equal(string.Empty, model.GetAddress("wrong-token", "1001"));
+                host.Server.Dispose();
+                Assert.Equal("Москва, ул. Тверская, 1", model.GetAddress("demo-token", "1001"));
             }
         }
 

@@ -42,15 +42,16 @@ namespace Plugin.MtsPremium.Tests
         }
 
         [Fact]
-        public void SplitOrderIsReportedOnceAllChildOrdersAreBilled()
+        public void SplitOrderIsReportedOnceAllChildOrdersAreBilledOrDeleted()
         {
             using (var host = new PluginHost())
             {
                 PluginContext.MtsPremiumPreference.Start();
-                var order = host.Terminal.OpenOrder(host.Burger, host.Coffee);
+                var order = host.Terminal.OpenOrder(host.Burger, host.Coffee, host.Gift);
                 host.Terminal.Scan(order, PluginHost.PremiumLink);
                 var first = host.Terminal.Split(order, order.Items[0]);
                 var second = host.Terminal.Split(order, order.Items[0]);
+                host.Terminal.Delete(host.Terminal.Split(order, order.Items[0]));
 
                 host.Terminal.Bill(host.Terminal.Pay(first, "МТС Pass", 45));
                 host.Terminal.Bill(host.Terminal.Pay(second, "МТС Pass", 15));

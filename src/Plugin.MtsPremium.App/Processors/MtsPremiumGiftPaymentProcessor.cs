@@ -1,8 +1,5 @@
 using Resto.Front.Api;
-using Resto.Front.Api.Exceptions;
-using Serilog;
 using System;
-using System.Reactive.Disposables;
 
 namespace Plugin.MtsPremium.App.Processors
 {
@@ -15,24 +12,6 @@ namespace Plugin.MtsPremium.App.Processors
 
         public new string PaymentSystemName => "mts premium gift";
 
-        public static new IDisposable Register()
-        {
-            IDisposable disposable = Disposable.Empty;
-            try
-            {
-                disposable = PluginContext.Operations.RegisterPaymentSystem(new MtsPremiumGiftPaymentProcessor(), false);
-                Log.Information("{ProcessorName} was registered.", nameof(MtsPremiumGiftPaymentProcessor));
-            }
-            catch (LicenseRestrictionException er)
-            {
-                Log.Error(er, "{ProcessorName} was not registered.", nameof(MtsPremiumGiftPaymentProcessor));
-            }
-            catch (Exception er)
-            {
-                Log.Error(er, er.Message);
-            }
-
-            return disposable;
-        }
+        public static new IDisposable Register() => Register(new MtsPremiumGiftPaymentProcessor());
     }
 }

@@ -19,17 +19,19 @@ namespace Plugin.MtsPremium.App.Processors
 
         public override object InitializeLifetimeService() => null;
 
-        public static IDisposable Register()
+        public static IDisposable Register() => Register(new MtsPremiumDiscountPaymentProcessor());
+
+        protected static IDisposable Register(IPaymentProcessor processor)
         {
             IDisposable disposable = Disposable.Empty;
             try
             {
-                disposable = PluginContext.Operations.RegisterPaymentSystem(new MtsPremiumDiscountPaymentProcessor(), false);
-                Log.Information("{ProcessorName} was registered.", nameof(MtsPremiumDiscountPaymentProcessor));
+                disposable = PluginContext.Operations.RegisterPaymentSystem(processor, false);
+                Log.Information("{ProcessorName} was registered.", processor.GetType().Name);
             }
             catch (LicenseRestrictionException er)
             {
-                Log.Error(er, "{ProcessorName} was not registered.", nameof(MtsPremiumDiscountPaymentProcessor));
+                Log.Error(er, "{ProcessorName} was not registered.", processor.GetType().Name);
             }
             catch (Exception er)
             {
