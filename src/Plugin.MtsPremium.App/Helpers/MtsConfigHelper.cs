@@ -11,13 +11,17 @@ namespace Plugin.MtsPremium.App.Helpers
     {
         private static string FilePath => Path.Combine(PluginContext.Integration.GetConfigsDirectoryPath(), "MtsConfig.json");
 
-        public static MtsConfig Load() =>
-            File.Exists(FilePath) ? JsonConvert.DeserializeObject<MtsConfig>(File.ReadAllText(FilePath)) : new MtsConfig();
+        public static MtsConfig Load()
+        {
+            var path = FilePath;
+            return File.Exists(path) ? JsonConvert.DeserializeObject<MtsConfig>(File.ReadAllText(path)) : new MtsConfig();
+        }
 
         public static void Save(MtsConfig config)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(config, Formatting.Indented));
+            var path = FilePath;
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, JsonConvert.SerializeObject(config, Formatting.Indented));
         }
     }
 }
