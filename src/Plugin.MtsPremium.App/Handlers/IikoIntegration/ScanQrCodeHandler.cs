@@ -25,7 +25,7 @@ namespace Plugin.MtsPremium.App.Handlers.IikoIntegration
             if (!new BonusLinkValidator().Validate(args.Barcode).IsValid)
                 return;
 
-            var userId = Regex.Match(args.Barcode.ToLower(), @"[a-z0-9]{8}-([a-z0-9]{4}-){3}[a-z0-9]{12}").Value;
+            var userId = Regex.Match(args.Barcode.ToLower(), BonusLinkValidator.GuidPattern).Value;
             PluginContext.Kernel.Get<IMtsPremiumHelper>().AddPreference(new AddedDiscountInformation
             {
                 Order = args.Order,

@@ -5,6 +5,7 @@ namespace Plugin.MtsPremium.App.Validators
 {
     public class BonusLinkValidator : AbstractValidator<string>
     {
+        public const string GuidPattern = @"([a-z0-9]{8}-([a-z0-9]{4}-){3}[a-z0-9]{12})";
 
         public BonusLinkValidator()
         {
@@ -24,7 +25,7 @@ namespace Plugin.MtsPremium.App.Validators
         }
 
         private bool BeAValidHost(string link) => link.ToLower().Contains("premium.mts.ru".ToLower());
-        private bool BeAValidGuid(string link) => Regex.IsMatch(link.ToLower(), @"([a-z0-9]{8}-([a-z0-9]{4}-){3}[a-z0-9]{12})");
+        private bool BeAValidGuid(string link) => Regex.IsMatch(link.ToLower(), GuidPattern);
 
     }
 }
