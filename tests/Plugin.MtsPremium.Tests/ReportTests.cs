@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Linq;
 using System.Threading;
 using Xunit;
 
@@ -46,6 +47,9 @@ namespace Plugin.MtsPremium.Tests
         {
             using (var host = new PluginHost())
             {
+                // Остановленная очередь запускается снова
+                PluginContext.MtsPremiumPreference.Start();
+                PluginContext.MtsPremiumPreference.Stop();
                 PluginContext.MtsPremiumPreference.Start();
                 var order = host.Terminal.OpenOrder(host.Burger, host.Coffee, host.Gift);
                 host.Terminal.Scan(order, PluginHost.PremiumLink);
@@ -55,12 +59,17 @@ namespace Plugin.MtsPremium.Tests
 
                 host.Terminal.Bill(host.Terminal.Pay(first, "МТС Pass", 45));
                 host.Terminal.Bill(host.Terminal.Pay(second, "МТС Pass", 15));
+                // Отправленные заказы уходят из очереди, пока её обходит таймер
+                foreach (var other in new[] { host.Terminal.OpenOrder(host.Burger), host.Terminal.OpenOrder(host.Burger) })
+                {
+                    host.Terminal.Scan(other, PluginHost.PremiumLink);
+                    host.Terminal.Bill(host.Terminal.Pay(host.Terminal.Split(other, other.Items[0]), "МТС Pass", 45));
+                }
 
                 var wait = Stopwatch.StartNew();
-                while (host.Server.History.Count == 0 && wait.Elapsed.TotalSeconds < 45)
+                while (host.Server.History.Count < 3 && wait.Elapsed.TotalSeconds < 45)
                     Thread.Sleep(200);
-                var item = Assert.Single(host.Server.History);
-                Assert.Equal(60m, (decimal)item["size"]);
+                Assert.Equal(new[] { 45m, 45m, 60m }, host.Server.History.Select(item => (decimal)item["size"]).OrderBy(size => size));
             }
         }
     }

@@ -34,15 +34,21 @@ namespace Plugin.MtsPremium.App.Workers
         private readonly CompositeDisposable _disposables = new CompositeDisposable();
 
         [DataMember] private readonly SourceList<MtsPremiumSendOrderStatus> _sourceList;
-        private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
+        private CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
 
         private readonly System.Collections.ObjectModel.ReadOnlyObservableCollection<MtsPremiumSendOrderStatus>
             _ordersList;
 
         private Task _worker;
+        private IDisposable _timer;
         private IPremiumClient _premiumClient;
         private IMtsConfig _mtsConfig;
         private bool _disposedValue;
+
+        /// <summary>
+        /// Снимок очереди: привязанный _ordersList меняется на том потоке, который изменил _sourceList
+        /// </summary>
+        private IEnumerable<MtsPremiumSendOrderStatus> OrdersSnapshot => _sourceList.Items.Where(q => !q.IsSendPreference);
 
         public MtsPremiumSendOrderInformation(IPremiumClient premiumClient)
         {
@@ -65,14 +71,14 @@ namespace Plugin.MtsPremium.App.Workers
             PluginContext.Notifications.OrderChanged
                 .Where(q => q.Entity.Status == OrderStatus.Bill &&
                             q.Entity.BillTime.HasValue &&
-                            _ordersList.Select(s => s.ParentOrder).ToList().Contains(q.Entity.Id))
+                            OrdersSnapshot.Select(s => s.ParentOrder).ToList().Contains(q.Entity.Id))
                 .Subscribe(SendOrderInformation)
                 .DisposeWith(_disposables);
 
             PluginContext.Notifications.OrderChanged
                 .Where(q => q.Entity.Status == OrderStatus.Bill &&
                             q.Entity.BillTime.HasValue &&
-                            _ordersList.Where(qe => qe.ChildOrders != null)
+                            OrdersSnapshot.Where(qe => qe.ChildOrders != null)
                                 .SelectMany(s => s.ChildOrders.Select(c => c.ChildOrderId)).ToList()
                                 .Contains(q.Entity.Id))
                 .Subscribe(UpdateSplitOrder)
@@ -80,7 +86,7 @@ namespace Plugin.MtsPremium.App.Workers
 
             PluginContext.Notifications.OrderChanged
                 .Where(q => q.Entity.Status == OrderStatus.Deleted &&
-                            _ordersList.Where(qe => qe.ChildOrders != null)
+                            OrdersSnapshot.Where(qe => qe.ChildOrders != null)
                                 .SelectMany(s => s.ChildOrders.Select(c => c.ChildOrderId)).ToList()
                                 .Contains(q.Entity.Id))
                 .Subscribe(RemoveSplitOrder)
@@ -88,7 +94,7 @@ namespace Plugin.MtsPremium.App.Workers
 
             PluginContext.Notifications.OrderChanged
                 .Where(q => q.Entity.Status == OrderStatus.Deleted &&
-                            _ordersList.Select(s => s.ParentOrder).ToList().Contains(q.Entity.Id))
+                            OrdersSnapshot.Select(s => s.ParentOrder).ToList().Contains(q.Entity.Id))
                 .Subscribe(RemoveOrder)
                 .DisposeWith(_disposables);
         }
@@ -111,8 +117,8 @@ namespace Plugin.MtsPremium.App.Workers
                     _sourceList.Items
                         .FirstOrDefault(q => q.ParentOrder == premiumInformation.Data.ParentOrderId) ??
                     throw new ArgumentException("position", "Не удалось найти родительский заказ");
-                premiumSendOrderStatus.ChildOrders.Remove(premiumSendOrderStatus.ChildOrders.FirstOrDefault(q =>
-                    q.ChildOrderId == changedOrderEntity.Entity.Id));
+                premiumSendOrderStatus.ChildOrders = premiumSendOrderStatus.ChildOrders.Where(q =>
+                    q.ChildOrderId != changedOrderEntity.Entity.Id).ToList();
                 _sourceList.Replace(_sourceList.Items.FirstOrDefault(q => q.ParentOrder == premiumInformation.Data.ParentOrderId),
                     premiumSendOrderStatus);
             }
@@ -283,7 +289,7 @@ namespace Plugin.MtsPremium.App.Workers
 
         private void BackgroundService()
         {
-            _ordersList.AsParallel()
+            OrdersSnapshot.AsParallel()
                 .WithDegreeOfParallelism(2)
                 .WithCancellation(_cancellationTokenSource.Token)
                 .ForAll(item =>
@@ -359,10 +365,25 @@ namespace Plugin.MtsPremium.App.Workers
         {
             if (_worker is null)
             {
+                if (_cancellationTokenSource.IsCancellationRequested)
+                {
+                    _cancellationTokenSource = new CancellationTokenSource();
+                }
+
                 _worker = Task.Run(() =>
                 {
-                    Observable.Interval(TimeSpan.FromSeconds(30), Scheduler.Default)
-                        .Subscribe(_ => { BackgroundService(); })
+                    _timer = Observable.Interval(TimeSpan.FromSeconds(30), Scheduler.Default)
+                        .Subscribe(_ =>
+                        {
+                            try
+                            {
+                                BackgroundService();
+                            }
+                            catch (OperationCanceledException)
+                            {
+                                // Stop прервал обход очереди, оставшиеся заказы уйдут после Start
+                            }
+                        })
                         .DisposeWith(_disposables);
                 }, _cancellationTokenSource.Token);
             }
@@ -371,6 +392,15 @@ namespace Plugin.MtsPremium.App.Workers
         public void Stop()
         {
             _cancellationTokenSource.Cancel();
+            if (_worker is null)
+            {
+                return;
+            }
+
+            // Таймер создаётся в задаче, которая могла начаться до отмены
+            Task.WaitAny(_worker);
+            _timer?.Dispose();
+            _worker = null;
         }
     }
 }
