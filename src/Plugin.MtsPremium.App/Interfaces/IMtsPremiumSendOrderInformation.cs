@@ -7,7 +7,7 @@ namespace Plugin.MtsPremium.App.Interfaces
     /// </summary>
     public interface IMtsPremiumSendOrderInformation : IDisposable
     {
-        void AddToQueue(Guid mainOrderId, Guid[] childOrders = null, Guid? premiumStatus = null);
+        void AddToQueue(Guid mainOrderId, Guid[] childOrders = null, Guid? mtsPremiumId = null);
 
         void Start();
 

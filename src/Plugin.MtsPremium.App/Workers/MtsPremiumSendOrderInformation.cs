@@ -324,8 +324,8 @@ namespace Plugin.MtsPremium.App.Workers
             }
             else
             {
-                var sourceList = _sourceList.Items.FirstOrDefault(q => q.ParentOrder == mainOrderId);
-                sourceList.ChildOrders = childOrders?.Select(s => new MtsPremiumSendOrderStatusChildOrders
+                var premiumSendOrderStatus = _sourceList.Items.FirstOrDefault(q => q.ParentOrder == mainOrderId);
+                premiumSendOrderStatus.ChildOrders = childOrders?.Select(s => new MtsPremiumSendOrderStatusChildOrders
                 {
                     ChildOrderId = s,
                     IsOrderBill = false,
@@ -333,7 +333,7 @@ namespace Plugin.MtsPremium.App.Workers
                 }).ToList();
                 _sourceList.Replace(
                     _sourceList.Items.FirstOrDefault(q => q.ParentOrder == mainOrderId),
-                    sourceList);
+                    premiumSendOrderStatus);
             }
         }
 

@@ -30,7 +30,7 @@ namespace Plugin.MtsPremium.App.Services
         #region Private fields
 
         private readonly SourceList<DiagnosticDto> _diagnosticsInfo = new SourceList<DiagnosticDto>();
-        private readonly CancellationTokenSource _cancellationToken = new CancellationTokenSource();
+        private readonly CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
         private readonly CompositeDisposable _disposable = new CompositeDisposable();
 
         private bool _isShowWindowDiagnostic;
@@ -50,7 +50,7 @@ namespace Plugin.MtsPremium.App.Services
                 _mtsConfig = conf;
                 _premiumClient = PluginContext.Kernel.Get<IPremiumClient>();
 
-                _ = Task.Run(DiagnosticInformationCheck, _cancellationToken.Token);
+                _ = Task.Run(DiagnosticInformationCheck, _cancellationTokenSource.Token);
             });
         }
 
@@ -66,7 +66,7 @@ namespace Plugin.MtsPremium.App.Services
                 {
                     _ = Task.Run(ShowInformation);
                 }
-            }, _cancellationToken.Token);
+            }, _cancellationTokenSource.Token);
         }
 
         private void DiagnosticInformationCheck()
@@ -216,7 +216,7 @@ namespace Plugin.MtsPremium.App.Services
 
                 _disposable.Add(Observable.Interval(TimeSpan.FromMinutes(10), Scheduler.Default)
                 .Subscribe(_ => DiagnosticInformationCheck()));
-            }, _cancellationToken.Token);
+            }, _cancellationTokenSource.Token);
         }
 
         public void Stop()

@@ -49,31 +49,31 @@ namespace Plugin.MtsPremium.App.Services
 
                 try
                 {
-                    var eventArgs = new Models.MtsPremiumDiscountInformation() { ParentOrderId = value.Order.Id, PremiumStatus = premiumStatus.Data.Properties };
+                    var discountInformation = new MtsPremiumDiscountInformation() { ParentOrderId = value.Order.Id, PremiumStatus = premiumStatus.Data.Properties };
 
-                    if (!eventArgs.Type.HasValue && value.Order.AddDiscount(Plugin.Extension.Consts.NameDiscounts[1], value.OperationService))
+                    if (!discountInformation.Type.HasValue && value.Order.AddDiscount(Plugin.Extension.Consts.NameDiscounts[1], value.OperationService))
                     {
-                        eventArgs.Type = PerfomanceType.Discount;
+                        discountInformation.Type = PerfomanceType.Discount;
                     }
 
-                    if (!eventArgs.Type.HasValue && value.Order.AddDiscount(Plugin.Extension.Consts.NameDiscounts[2], value.OperationService))
+                    if (!discountInformation.Type.HasValue && value.Order.AddDiscount(Plugin.Extension.Consts.NameDiscounts[2], value.OperationService))
                     {
-                        eventArgs.Type = PerfomanceType.Gift;
+                        discountInformation.Type = PerfomanceType.Gift;
 
                         var discountCategory = value.OperationService.GetProductCategories()
                             .FirstOrDefault(q => q.Name.ToLower().Contains(Plugin.Extension.Consts.NameDiscounts[2].ToLower()));
 
-                        var giftProducts = discountCategory == null ? null : value.OperationService.GetAllProducts()
+                        var giftProduct = discountCategory == null ? null : value.OperationService.GetAllProducts()
                             .FirstOrDefault(q => q.Category != null && q.Category.Id == discountCategory.Id);
 
-                        if (giftProducts != null && !value.Order.Items.OfType<Resto.Front.Api.Data.Orders.IOrderProductItem>().Any(q => q.Product.Id == giftProducts.Id))
+                        if (giftProduct != null && !value.Order.Items.OfType<Resto.Front.Api.Data.Orders.IOrderProductItem>().Any(q => q.Product.Id == giftProduct.Id))
                         {
                             try
                             {
                                 var editSession = value.OperationService.CreateEditSession();
                                 var order = value.Order.GetCurrentVersion();
 
-                                _ = editSession.AddOrderProductItem(decimal.One, giftProducts, order, order.Guests.FirstOrDefault());
+                                _ = editSession.AddOrderProductItem(decimal.One, giftProduct, order, order.Guests.FirstOrDefault());
 
                                 value.OperationService.SubmitChanges(PluginContext.Credentials, editSession);
                             }
@@ -84,14 +84,14 @@ namespace Plugin.MtsPremium.App.Services
                         }
                     }
 
-                    if (!eventArgs.Type.HasValue && value.Order.AddDiscount(Plugin.Extension.Consts.NameDiscounts[3], value.OperationService))
+                    if (!discountInformation.Type.HasValue && value.Order.AddDiscount(Plugin.Extension.Consts.NameDiscounts[3], value.OperationService))
                     {
-                        eventArgs.Type = PerfomanceType.DiscountPosition;
+                        discountInformation.Type = PerfomanceType.DiscountPosition;
                     }
 
-                    value.Order.TrySetExternalData("MtsPremiumPlugin", eventArgs, value.OperationService);
+                    value.Order.TrySetExternalData("MtsPremiumPlugin", discountInformation, value.OperationService);
 
-                    PluginContext.MtsPremiumPreference.AddToQueue(value.Order.Id, premiumStatus: premiumStatus.Data.Properties.Guid);
+                    PluginContext.MtsPremiumPreference.AddToQueue(value.Order.Id, mtsPremiumId: premiumStatus.Data.Properties.Guid);
 
                     _notification.ShowPreferenceNotify(new MtsPremiumNotification
                     {

@@ -15,8 +15,8 @@ namespace Plugin.MtsPremium.App.Services
 
             Application.Current.Dispatcher.Invoke(() =>
             {
-                var poPup = new PopUpPrivilegeAvailableView(value);
-                _ = poPup.ShowDialog();
+                var popUp = new PopUpPrivilegeAvailableView(value);
+                _ = popUp.ShowDialog();
             });
         }
     }

@@ -16,12 +16,12 @@ namespace Plugin.MtsPremium.App.Validators
                 .NotNull();
         }
 
-        public new FluentValidation.Results.ValidationResult Validate(string context)
+        public new FluentValidation.Results.ValidationResult Validate(string link)
         {
-            context = context ?? string.Empty;
-            context = context.Replace("\n", "");
+            link = link ?? string.Empty;
+            link = link.Replace("\n", "");
 
-            return base.Validate(context);
+            return base.Validate(link);
         }
 
         private bool BeAValidHost(string link) => link.ToLower().Contains("premium.mts.ru".ToLower());
