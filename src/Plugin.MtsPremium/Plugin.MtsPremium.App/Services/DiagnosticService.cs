@@ -98,8 +98,8 @@ namespace Plugin.MtsPremium.App.Services
             var paymentKeys = new List<string>();
             var paymentTypeCheck = new List<string>
             {
-                "mts_premium_gift".ToLower(),
-                "mts_premium_discount".ToLower()
+                "mts_premium_gift",
+                "mts_premium_discount"
             };
 
             PluginContext.Operations.GetPaymentTypes().ToList().ForEach(type =>

@@ -24,7 +24,7 @@ namespace Plugin.MtsPremium.App.Validators
             return base.Validate(link);
         }
 
-        private bool BeAValidHost(string link) => link.ToLower().Contains("premium.mts.ru".ToLower());
+        private bool BeAValidHost(string link) => link.ToLower().Contains("premium.mts.ru");
         private bool BeAValidGuid(string link) => Regex.IsMatch(link.ToLower(), GuidPattern);
 
     }
